@@ -266,11 +266,9 @@ namespace Tools.Utilities
                                         xmlElements,
                                         null);
 
-                                    // The recursive call overwrites error with the sub-object's
-                                    // result, so a failure inside a nested object is reported as
-                                    // null once that call ends normally. The sub-tree keeps the
-                                    // same prefix, so nested field names share one flat key space
-                                    // with the parent.
+                                    // A failure inside the nested object ends processing here with
+                                    // its "905". The sub-tree keeps the same prefix, so nested
+                                    // field names share one flat key space with the parent.
                                     XmlUtils.XMLElementsToCollection(
                                         subElementValue,
                                         fi.FieldType.GetFields(),
@@ -278,6 +276,11 @@ namespace Tools.Utilities
                                         prefix,
                                         processSubTree,
                                         out error);
+
+                                    if (error != (string) null)
+                                    {
+                                        return;
+                                    }
                                 }
                             }
                             else if (fi.FieldType.Name.Equals("Boolean"))
