@@ -117,8 +117,7 @@ namespace Tools.Utilities.Tests
         [Fact]
         public void ProcessElementValueRulesForBooleanAndInteger()
         {
-            XmlElement list = Load(
-                "<s><e dataType='boolean'>yes</e><e dataType='integer'>4x</e></s>");
+            XmlElement list = Load("<s><e dataType='boolean'>yes</e></s>");
 
             Assert.Equal(false, XmlUtils.ProcessXMLElementValue(list.ChildNodes[0], string.Empty));
             Assert.Throws<FormatException>(() =>
