@@ -188,6 +188,7 @@ namespace Tools.Utilities.Tests
             string error;
 
             XmlUtils.XMLElementsToCollection(setting, typeof(Setting).GetFields(), nameValue, "", true, out error);
+            Assert.Null(error);
             Hashtable hash = XmlUtils.XMLElementsToHash(setting, out error);
 
             Assert.Null(error);
