@@ -385,10 +385,16 @@ namespace Tools.Utilities
                             }
                             else
                             {
-                                string txt;
-                                // A null field value throws here. With the catch below, that ends
-                                // processing and returns only the fields added so far.
-                                txt = fi.GetValue(xmlElements).ToString();
+                                object objFieldValue = fi.GetValue(xmlElements);
+                                string txt = string.Empty;
+
+                                // As in the collection method, a null value is stored as an
+                                // empty string rather than skipped.
+                                if (objFieldValue != (object) null)
+                                {
+                                    txt = objFieldValue.ToString();
+                                }
+
                                 hashTable.Add(fi.Name, txt);
                             }
                         }

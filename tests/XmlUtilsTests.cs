@@ -236,18 +236,19 @@ namespace Tools.Utilities.Tests
         }
 
         [Fact]
-        public void HashStopsWithErrorAtNullStringKeepingFieldsBefore()
+        public void HashStoresNullFieldAsEmptyTextAndGoesOn()
         {
-            Setting setting = new Setting();
-            setting.Count = 5;
+            Holder holder = new Holder();
+            holder.Child = new Setting();
             string error;
 
-            Hashtable hash = XmlUtils.XMLElementsToHash(setting, out error);
+            Hashtable hash = XmlUtils.XMLElementsToHash(holder, out error);
 
-            Assert.Equal("905", error);
-            Assert.Equal(4, hash.Count);
-            Assert.Equal(5, hash["Count"]);
-            Assert.False(hash.Contains("Name"));
+            Assert.Null(error);
+            Assert.Equal(3, hash.Count);
+            Assert.Equal("", hash["Title"]);
+            Assert.Equal(holder.Child.ToString(), hash["Child"]);
+            Assert.Equal("", hash["Broken"]);
         }
     }
 }
