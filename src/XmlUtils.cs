@@ -50,15 +50,15 @@ namespace Tools.Utilities
                     if (r != (object) null)
                     {
                         // Add the object to the hashtable
-                        if (!hash.Contains(dataTypeNode.Attributes["name"].InnerText.ToString()))
+                        if (!hash.Contains(dataTypeNode.Attributes["name"].InnerText))
                         {
-                            hash.Add(dataTypeNode.Attributes["name"].InnerText.ToString(), r);
+                            hash.Add(dataTypeNode.Attributes["name"].InnerText, r);
                         }
                         else
                         {
                             // Later elements with the same name overwrite earlier ones, so the
                             // last one in document order wins.
-                            hash[dataTypeNode.Attributes["name"].InnerText.ToString()] = r;
+                            hash[dataTypeNode.Attributes["name"].InnerText] = r;
                         }
                     }
                 }
@@ -190,13 +190,13 @@ namespace Tools.Utilities
                         {
                             // Elements that have the tag attribute must also carry "name", or this
                             // lookup throws.
-                            if (!hash.Contains(dataTypeNode.Attributes["name"].InnerText.ToString()))
+                            if (!hash.Contains(dataTypeNode.Attributes["name"].InnerText))
                             {
-                                hash.Add(dataTypeNode.Attributes["name"].InnerText.ToString(), attrValue);
+                                hash.Add(dataTypeNode.Attributes["name"].InnerText, attrValue);
                             }
                             else
                             {
-                                hash[dataTypeNode.Attributes["name"].InnerText.ToString()] = attrValue;
+                                hash[dataTypeNode.Attributes["name"].InnerText] = attrValue;
                             }
                         }
                     }
@@ -255,7 +255,7 @@ namespace Tools.Utilities
                             // as a single value.
                             if (!fi.FieldType.IsValueType && !fi.FieldType.Name.Equals("String"))
                             {
-                                if (processSubTree == true)
+                                if (processSubTree)
                                 {
                                     // A null nested field reaches the recursive call as null and
                                     // adds nothing.
