@@ -330,15 +330,12 @@ namespace Tools.Utilities
         public static Hashtable XMLElementsToHash(object xmlElements, out string error)
         {
             Hashtable hashTable = new Hashtable();
-            FieldInfo[] fields;
 
             try
             {
                 if (xmlElements != (object) null)
                 {
-                    Type type = xmlElements.GetType();
-
-                    fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
+                    FieldInfo[] fields = xmlElements.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
 
                     foreach (FieldInfo fi in fields)
                     {
@@ -364,24 +361,18 @@ namespace Tools.Utilities
                             // including bool, enum and double, is stored as its ToString text.
                             if (fi.FieldType.ToString().Equals("System.SByte"))
                             {
-                                sbyte dataByte;
                                 // Round-tripping through text means a value outside the target
                                 // range, or a non-numeric string, throws and ends processing with
                                 // "905".
-                                dataByte = System.SByte.Parse(fi.GetValue(xmlElements).ToString());
-                                hashTable.Add(fi.Name, dataByte);
+                                hashTable.Add(fi.Name, System.SByte.Parse(fi.GetValue(xmlElements).ToString()));
                             }
                             else if (fi.FieldType.ToString().Equals("System.Int16"))
                             {
-                                short dataShort;
-                                dataShort = System.Int16.Parse(fi.GetValue(xmlElements).ToString());
-                                hashTable.Add(fi.Name, dataShort);
+                                hashTable.Add(fi.Name, System.Int16.Parse(fi.GetValue(xmlElements).ToString()));
                             }
                             else if (fi.FieldType.ToString().Equals("System.Int32"))
                             {
-                                int dataInt;
-                                dataInt = System.Int32.Parse(fi.GetValue(xmlElements).ToString());
-                                hashTable.Add(fi.Name, dataInt);
+                                hashTable.Add(fi.Name, System.Int32.Parse(fi.GetValue(xmlElements).ToString()));
                             }
                             else
                             {
