@@ -202,7 +202,7 @@ namespace Tools.Utilities.Tests
         public void NonBoolSpecifiedGivesErrorDirectlyAndWhenNested()
         {
             string error;
-            Hashtable hash = XmlUtils.XMLElementsToHash(new BadFlag(), out error);
+            XmlUtils.XMLElementsToHash(new BadFlag(), out error);
             Assert.Equal("905", error);
 
             XmlUtils.XMLElementsToCollection(new BadFlag(), typeof(BadFlag).GetFields(), new NameValueCollection(), "", true, out error);
